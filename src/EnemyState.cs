@@ -1,0 +1,7 @@
+public enum EnemyState
+{
+    IDLE,
+    MOVE,
+    ATTACK,
+    DRIVE_OFF
+}

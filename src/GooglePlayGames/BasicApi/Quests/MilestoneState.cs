@@ -1,0 +1,10 @@
+namespace GooglePlayGames.BasicApi.Quests
+{
+	public enum MilestoneState
+	{
+		NotStarted = 1,
+		NotCompleted,
+		CompletedNotClaimed,
+		Claimed
+	}
+}

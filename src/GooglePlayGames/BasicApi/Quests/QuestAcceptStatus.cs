@@ -1,0 +1,13 @@
+namespace GooglePlayGames.BasicApi.Quests
+{
+	public enum QuestAcceptStatus
+	{
+		Success,
+		BadInput,
+		InternalError,
+		NotAuthorized,
+		Timeout,
+		QuestNoLongerAvailable,
+		QuestNotStarted
+	}
+}

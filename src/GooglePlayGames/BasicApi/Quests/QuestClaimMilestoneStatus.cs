@@ -1,0 +1,13 @@
+namespace GooglePlayGames.BasicApi.Quests
+{
+	public enum QuestClaimMilestoneStatus
+	{
+		Success,
+		BadInput,
+		InternalError,
+		NotAuthorized,
+		Timeout,
+		MilestoneAlreadyClaimed,
+		MilestoneClaimFailed
+	}
+}

@@ -1,0 +1,7 @@
+namespace GooglePlayGames.BasicApi.SavedGame
+{
+	public interface IConflictResolver
+	{
+		void ChooseMetadata(ISavedGameMetadata chosenMetadata);
+	}
+}

@@ -1,0 +1,6 @@
+public enum PlaceHolderSize
+{
+    SMALL,
+    MEDIUM,
+    LARGE
+}
