@@ -114,7 +114,7 @@ public class EnemyVehicle : Vehicle {
 	/// With preserveX the target stays near the current lane, within ±2 and clamped to
 	/// ±pointXoffsets; otherwise any lane in that range can be picked.
 	/// </summary>
-	protected void SetStateIdle (bool preserveX) {
+	protected void SetStateIdle (bool preserveX = false) {
 		enemyState = EnemyState.IDLE;
 
 		desirePoint = new Vector3 ();

@@ -24,7 +24,7 @@ public class ExitGame : MonoBehaviour
     public void Exit()
     {
         // The game is saved before quitting.
-        PlayServicesManager.singleton.SaveGame();
+        PlayServicesManagerOld.singleton.SaveGame();
         Application.Quit();
     }
 }

@@ -351,7 +351,7 @@ public class PlayerManager : MonoBehaviour
             }
         }
     }
-    public void AddFuel(int f, bool isCrate)
+    public void AddFuel(int f, bool isCrate = false)
     {
         if (!isCrate)
         {

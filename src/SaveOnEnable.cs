@@ -8,9 +8,9 @@ public class SaveOnEnable : MonoBehaviour
     {
         // The first enable is skipped, so enabling the object when the scene loads does not
         // trigger a save.
-        if (PlayServicesManager.singleton && !firstEnable)
+        if (PlayServicesManagerOld.singleton && !firstEnable)
         {
-            PlayServicesManager.singleton.SaveGame();
+            PlayServicesManagerOld.singleton.SaveGame();
             UnityEngine.Debug.Log("Save on enable called");
         }
         else if (firstEnable)
