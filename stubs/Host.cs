@@ -35,6 +35,8 @@ namespace UnityEngine
         public static void Load(Action<int> sceneBuilder, int index = 0)
         {
             builder = sceneBuilder;
+            QuitRequested = false;
+            Input.held.Clear();
             LoadNow(index);
         }
 
@@ -128,18 +130,21 @@ namespace UnityEngine
 
         public static IEnumerable<GameObject> LiveObjects { get { return objects.Where(o => o.Live).ToArray(); } }
 
-        /// <summary>Clicks the active control: its onClick runs when it is interactable.</summary>
+        /// <summary>Taps the active control: pointer down, its onClick when interactable, pointer up on the next frame.</summary>
         public static bool Click(string name)
         {
             Selectable s = Find(name)?.GetComponent<Selectable>();
             if (s == null) return false;
+            s.OnPointerDown(new PointerEventData());
             s.OnPointerClick(new PointerEventData());
+            Later(0f, () => s.OnPointerUp(new PointerEventData()));
             return true;
         }
 
         public static bool Hold(string name, bool down)
         {
-            Selectable s = Find(name)?.GetComponent<Selectable>();
+            GameObject go = down ? Find(name) : objects.LastOrDefault(o => o.name == name && !o.destroyed);
+            Selectable s = go?.GetComponent<Selectable>();
             if (s == null) return false;
             if (down) s.OnPointerDown(new PointerEventData()); else s.OnPointerUp(new PointerEventData());
             return true;

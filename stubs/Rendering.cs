@@ -353,13 +353,36 @@ namespace UnityEngine
         public void Stop() { emitting = false; }
     }
 
+    /// <summary>An animation event: at time seconds into the clip, functionName is sent to the object.</summary>
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+        public int intParameter;
+    }
+
     public class Animation : Behaviour
     {
         public float length = 1f;
+        public AnimationEvent[] events = new AnimationEvent[0];
         float startedAt = -1f;
 
         public bool isPlaying { get { return startedAt >= 0 && Time.time - startedAt < length; } }
-        public bool Play() { startedAt = Time.time; return true; }
+
+        public bool Play()
+        {
+            startedAt = Time.time;
+            foreach (AnimationEvent e in events)
+            {
+                EngineHost.Later(e.time, () =>
+                {
+                    if (!gameObject.Live) return;
+                    foreach (MonoBehaviour m in GetComponents<MonoBehaviour>()) EngineHost.Send(m, e.functionName, e.intParameter);
+                });
+            }
+            return true;
+        }
+
         public void Stop() { startedAt = -1f; }
     }
 }

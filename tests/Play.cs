@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+
+/// <summary>Starts scene 0 through example/Scene.cs and the engine host, as the console host does.</summary>
+static class Play
+{
+    public static readonly List<string> Logs = new List<string>();
+
+    static Play()
+    {
+        Application.logMessageReceived += (text, stack, type) => Logs.Add(text);
+    }
+
+    public static string Start(bool offline = false, string data = null, bool tutorialDone = true)
+    {
+        Debug.unityLogger.logEnabled = false;
+        Logs.Clear();
+        Time.timeScale = 1;
+        UnityEngine.Random.InitState(7);
+        Application.offline = offline;
+        Advertisement.result = ShowResult.Finished;
+        UnityPurchasing.Pays = false;
+        Application.persistentDataPath = data ?? Directory.CreateTempSubdirectory("game").FullName;
+        EngineHost.Load(Scene.Build);
+        EngineHost.Step();
+        if (tutorialDone) TutorialPanel.singleton.SetTutorialComplete();
+        return Application.persistentDataPath;
+    }
+
+    public static void Wait(float seconds) { EngineHost.Wait(seconds); }
+
+    /// <summary>Starts and waits out the logo, so the menu shows.</summary>
+    public static void ToMenu(bool offline = false) { Start(offline); Wait(5.5f); }
+
+    public static void Click(string name)
+    {
+        if (!EngineHost.Click(name)) throw new InvalidOperationException("no active control " + name);
+        EngineHost.Step();
+    }
+
+    public static void Hold(string name) { EngineHost.Hold(name, true); }
+    public static void Release(string name) { EngineHost.Hold(name, false); }
+
+    public static void StartRun()
+    {
+        Hold("Play");
+        EngineHost.Step();
+        Release("Play");
+    }
+
+    public static GameObject Find(string name) { return EngineHost.Find(name); }
+    public static bool Shows(string name) { return EngineHost.Find(name) != null; }
+    public static string Text(string name) { return EngineHost.Find(name).GetComponent<Text>().text; }
+    public static PlayerManager Player { get { return PlayerManager.singleton; } }
+}
