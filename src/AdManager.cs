@@ -123,7 +123,7 @@ public class AdManager : MonoBehaviour
 
     public bool IsShowing()
     {
-        return true;
+        return Advertisement.isShowing;
     }
 
     /// <summary>

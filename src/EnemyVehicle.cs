@@ -292,7 +292,7 @@ public class EnemyVehicle : Vehicle {
 			float gradient = 3f - (18f - transform.position.x);
 			avoidVec.x -= gradient;
 		} else if (transform.position.x < -15f) {
-			float gradient = 3f - (-18f + transform.position.x);
+			float gradient = 3f - (18f + transform.position.x);
 			avoidVec.x += gradient;
 		}
 

@@ -287,8 +287,8 @@ public class Vehicle : MonoBehaviour
                     AddExternalForce(xMul, 0, 0);
                 }else
                 {
-                    vechicleDieEvent.Invoke(trigger);
                     killerObjectName = trigger.gameObject.name;
+                    vechicleDieEvent.Invoke(trigger);
                     SoundManager.singleton.PlayCarRockFX(transform.position);
                 }
             }else if(hugeness < ob.maxHugeness)
@@ -299,8 +299,8 @@ public class Vehicle : MonoBehaviour
 
                 if(hp < 1)
                 {
-                    vechicleDieEvent.Invoke(trigger);
                     killerObjectName = trigger.gameObject.name;
+                    vechicleDieEvent.Invoke(trigger);
                 }else
                 {
                     ob.DisableRenderers();

@@ -499,7 +499,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (src is Object && Array.IndexOf(skipped, f.Name) >= 0) continue;
+                    if (src is Object && t.Assembly == typeof(Object).Assembly && Array.IndexOf(skipped, f.Name) >= 0) continue;
                     f.SetValue(dst, Copy(f.GetValue(src), map));
                 }
             }

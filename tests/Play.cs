@@ -58,3 +58,34 @@ static class Play
     public static string Text(string name) { return EngineHost.Find(name).GetComponent<Text>().text; }
     public static PlayerManager Player { get { return PlayerManager.singleton; } }
 }
+
+static class Run
+{
+    public static PlayerVehicle Car { get { return PlayerManager.singleton.playerCar; } }
+
+    /// <summary>Menu, Play, and a second for the boost timer and the start-up invulnerability.</summary>
+    public static PlayerVehicle Begin(bool offline = false)
+    {
+        Play.ToMenu(offline);
+        Play.StartRun();
+        Play.Wait(1f);
+        return Car;
+    }
+
+    public static Obstacle Rock { get { return AltObstacleManager.singleton.currentCollection.currentSet.smallObs[0]; } }
+    public static Obstacle Fence { get { return AltObstacleManager.singleton.currentCollection.currentSet.smallObs[1]; } }
+
+    /// <summary>Puts a copy of the prefab just ahead of the player car (or at the offset given).</summary>
+    public static GameObject Place(GameObject prefab, Vector3 offset)
+    {
+        return UnityEngine.Object.Instantiate(prefab, Car.transform.position + offset, Quaternion.identity);
+    }
+
+    public static void Kill()
+    {
+        Place(Rock.gameObject, new Vector3(0, 0, 2.5f));
+        Play.Wait(0.1f);
+    }
+
+    public static EnemyVehicle[] Enemies { get { return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(System.Linq.Enumerable.Select(EngineHost.LiveObjects, o => o.GetComponent<EnemyVehicle>()), e => e != null)); } }
+}
