@@ -220,6 +220,7 @@ public class EndRoundRecap : MonoBehaviour
 				yield return null;
 			}
 
+			if (killsThisRound == 0) break;
 			kills ++;
 			killsThisRound --;
 			killCounter.text = kills.ToString();

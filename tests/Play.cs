@@ -23,6 +23,7 @@ static class Play
         Time.timeScale = 1;
         UnityEngine.Random.InitState(7);
         Application.offline = offline;
+        Application.platform = RuntimePlatform.Android;
         Advertisement.result = ShowResult.Finished;
         UnityPurchasing.Pays = false;
         Application.persistentDataPath = data ?? Directory.CreateTempSubdirectory("game").FullName;
@@ -79,6 +80,19 @@ static class Run
     public static GameObject Place(GameObject prefab, Vector3 offset)
     {
         return UnityEngine.Object.Instantiate(prefab, Car.transform.position + offset, Quaternion.identity);
+    }
+
+    /// <summary>Dies and presses Reset, then Skip until the recap is over.</summary>
+    public static void DieAndRecap()
+    {
+        Kill();
+        Play.Wait(0.6f);
+        Play.Click("Reset");
+        for (int i = 0; i < 200 && Play.Shows("Recap"); i++)
+        {
+            Play.Click("Skip");
+            Play.Wait(0.3f);
+        }
     }
 
     public static void Kill()

@@ -296,14 +296,7 @@ public class RestartTests
         Play.Wait(3f);
         Assert.NotEmpty(Run.Enemies);
         car.invulnerable = 0;
-        Run.Kill();
-        Play.Wait(0.6f);
-        Play.Click("Reset");
-        for (int i = 0; i < 100 && !Play.Shows("Play"); i++)
-        {
-            Play.Click("Skip");
-            Play.Wait(0.3f);
-        }
+        Run.DieAndRecap();
         Assert.Empty(EnemyManager.singleton.enemies);
         Assert.DoesNotContain(Run.Enemies, e => e.alive && e.transform.position.z < 70);
         Assert.True(Play.Shows("Play"));

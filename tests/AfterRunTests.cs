@@ -1,0 +1,263 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+public class RecapTests
+{
+    static void Crate()
+    {
+        FuelCrate crate = AltObstacleManager.singleton.GetCratePrefabBlock().GetComponentInChildren<FuelCrateSpawner>(true).crate;
+        Run.Place(crate.gameObject, new Vector3(0, 0.6f, 1));
+        Play.Wait(0.05f);
+    }
+
+    [Fact]
+    public void TheRecapCountsTheScoreOpensCratesFillsTheKillBarAndReturnsToTheMenu()
+    {
+        Run.Begin();
+        Crate();
+        Run.Car.invulnerable = 1000;
+        Play.Wait(0.6f);
+        Crate();
+        Run.Car.invulnerable = 0;
+        Run.Kill();
+        PlayerManager.singleton.carsKilledInRun = 6;
+        Play.Wait(0.6f);
+        Play.Click("Reset");
+        Play.Wait(0.5f);
+        Assert.True(Play.Shows("HighScorePanel"));
+        Play.Wait(1.2f);
+        Assert.Equal(PlayerManager.singleton.highScoreGameTime.ToString("#.##"), Play.Text("HighScore"));
+        Play.Wait(30f);
+
+        Assert.Equal(20 + 20 + 25, PlayerManager.singleton.fuelCollected);
+        Assert.Equal(1, PlayerManager.singleton.rewardCratesOpened);
+        Assert.Equal(1, PlayerManager.singleton.carsKilledRemainder);
+        Assert.Empty(PlayerManager.singleton.fuelCratesCollected);
+        Assert.False(Play.Shows("Recap"));
+        Assert.True(Play.Shows("Play"));
+        Assert.False(Play.Shows("CarUnlockView"));
+    }
+
+    [Fact]
+    public void SkippingTheKillBarCreditsOnlyTheKillsMade()
+    {
+        Run.Begin();
+        PlayerManager.singleton.highScoreGameTime = 1000;
+        Run.Kill();
+        PlayerManager.singleton.carsKilledInRun = 3;
+        Play.Wait(0.6f);
+        Play.Click("Reset");
+        Play.Wait(0.5f);
+        Assert.True(Play.Shows("KillBar"));
+        Play.Click("Skip");
+        Play.Wait(1f);
+        Assert.Equal(3, PlayerManager.singleton.carsKilledRemainder);
+        Assert.Equal(0, PlayerManager.singleton.fuelCollected);
+    }
+
+    [Fact]
+    public void EnoughFuelOpensTheUnlockViewAndNothingToShowGoesStraightToTheMenu()
+    {
+        Run.Begin();
+        PlayerManager.singleton.fuelCollected = 100;
+        Run.Kill();
+        PlayerManager.singleton.carsKilledInRun = 0;
+        Play.Wait(0.6f);
+        Play.Click("Reset");
+        while (Play.Shows("Recap")) Play.Click("Skip");
+        Assert.True(Play.Shows("CarUnlockView"));
+        Assert.False(Play.Shows("Canvas"));
+
+        Run.Begin();
+        PlayerManager.singleton.highScoreGameTime = 1000;
+        Run.Kill();
+        PlayerManager.singleton.carsKilledInRun = 0;
+        Play.Wait(0.6f);
+        Play.Click("Reset");
+        Assert.True(Play.Shows("Play"));
+        Assert.False(Play.Shows("Recap"));
+    }
+
+    [Fact]
+    public void TheEarnFuelAdGivesOneBoxOfTwentyFive()
+    {
+        Play.ToMenu();
+        Play.Click("EarnFuel");
+        Play.Wait(1.1f);
+        Assert.True(Play.Shows("Recap"));
+        Play.Wait(6f);
+        Assert.Equal(25, PlayerManager.singleton.fuelCollected);
+        Assert.False(Play.Shows("Recap"));
+    }
+}
+
+public class UnlockTests
+{
+    /// <summary>Ends a run with the fuel for a spin, so the recap opens the unlock view.</summary>
+    static void OpenUnlockView()
+    {
+        Run.Begin();
+        PlayerManager.singleton.fuelCollected = 150;
+        Run.Kill();
+        PlayerManager.singleton.carsKilledInRun = 0;
+        Play.Wait(0.6f);
+        Play.Click("Reset");
+        while (Play.Shows("Recap")) Play.Click("Skip");
+        Assert.True(Play.Shows("Unlock"));
+    }
+
+    [Fact]
+    public void UnlockPaysRollsShakesShowsTheCarAndContinueGoesBackWithTheNewCar()
+    {
+        OpenUnlockView();
+        CarManager cars = CarManager.singleton;
+        foreach (CarEntity c in cars.carList) c.isUnlocked = false;
+        Transform cage = Play.Find("Cage").transform;
+        Vector3 rest = cage.localPosition;
+        Play.Click("Unlock");
+        Assert.Equal(50, PlayerManager.singleton.fuelCollected);
+        Assert.NotEqual(rest, cage.localPosition);
+        Assert.False(Play.Shows("Unlock"));
+        Play.Wait(3.1f);
+        Assert.Equal(rest, cage.localPosition);
+        Assert.True(Play.Shows("Root(Clone)"));
+        Play.Wait(2.5f);
+        Assert.False(Play.Shows("TryAgain"));
+        Play.Click("UnlockContinue");
+
+        CarEntity won = cars.currentCarSelection;
+        Assert.True(won.isUnlocked);
+        Assert.True(Play.Shows("Play"));
+        Assert.False(Play.Shows("CarUnlockView"));
+        Assert.All(PlayerManager.singleton.playerCar.GetComponentsInChildren<MeshRenderer>(), r => Assert.Same(won.skins[0].skinTex, r.materials[0].mainTexture));
+    }
+
+    [Fact]
+    public void ADuplicateOffersTryAgainAndTheAdGivesAFreeSpin()
+    {
+        OpenUnlockView();
+        foreach (CarEntity c in CarManager.singleton.carList)
+        {
+            c.isUnlocked = true;
+            foreach (Skin s in c.skins) s.isUnlocked = true;
+        }
+        Play.Click("Unlock");
+        Play.Wait(5.6f);
+        Assert.True(Play.Shows("TryAgain"));
+        Assert.False(Play.Shows("UnlockContinue"));
+        Play.Click("TryAgain");
+        Play.Wait(1.1f);
+        Assert.True(AdManager.singleton.carUnlockMenu.freeSpin);
+        Play.Click("Unlock");
+        Assert.Equal(50, PlayerManager.singleton.fuelCollected);
+        Assert.False(AdManager.singleton.carUnlockMenu.freeSpin);
+        Play.Wait(5.6f);
+        Assert.True(Play.Shows("UnlockContinue"));
+    }
+}
+
+public class CarSelectTests
+{
+    [Fact]
+    public void TheSelectMenuBuildsColumnsAndSelectingACardMakesItThePlayerCar()
+    {
+        Play.Start();
+        CarManager cars = CarManager.singleton;
+        cars.carList[2].isUnlocked = true;
+        cars.carList[2].skins[1].isUnlocked = true;
+        Play.Wait(5.5f);
+
+        Transform list = Play.Find("CarList").transform;
+        Assert.Equal(5, list.childCount);
+        CarColumn third = list.GetChild(1).GetComponent<CarColumn>();
+        CarSelectButton card = third.content.GetChild(0).GetComponent<CarSelectButton>();
+        Assert.Same(cars.carList[2], card.carID);
+        Assert.Same(cars.carList[2].skins[1], card.skinID);
+        CarSelectButton locked = list.GetChild(2).GetComponent<CarColumn>().content.GetChild(0).GetComponent<CarSelectButton>();
+        Assert.Same(cars.carList[1], locked.carID);
+        Assert.Same(cars.texGreyscale, locked.rendererList[0].materials[0].mainTexture);
+
+        list.position += new Vector3(-500, 0, 0);
+        Play.Wait(0.1f);
+        Assert.Equal("Car 2", Play.Text("CarName"));
+        Assert.True(Play.Shows("Locked"));
+        Assert.False(Play.Shows("Select"));
+        list.position += new Vector3(250, 0, 0);
+        Play.Wait(0.1f);
+        Assert.Equal("Car 3", Play.Text("CarName"));
+        Assert.True(Play.Shows("City"));
+        Assert.False(Play.Shows("Canyon"));
+        Play.Click("Select");
+        Play.Wait(0.1f);
+
+        Assert.Same(cars.carList[2], cars.currentCarSelection);
+        Assert.All(PlayerManager.singleton.playerCar.GetComponentsInChildren<MeshRenderer>(), r => Assert.Same(cars.carList[2].skins[1].skinTex, r.materials[0].mainTexture));
+        Play.StartRun();
+        Assert.Equal(0, list.childCount);
+    }
+}
+
+public class StoreTests
+{
+    static Transform OpenStoreOnSecondCar()
+    {
+        Play.ToMenu();
+        Play.Click("Store");
+        Play.Wait(0.1f);
+        Transform list = Play.Find("StoreList").transform;
+        list.position += new Vector3(-250, 0, 0);
+        Play.Wait(0.1f);
+        return list;
+    }
+
+    [Fact]
+    public void TheStoreCarouselBuildsCardsAndTheStoreDeclinesUnpaidPurchases()
+    {
+        Transform list = OpenStoreOnSecondCar();
+        Assert.Equal(5, list.childCount);
+        Assert.Same(CarManager.singleton.texGreyscale, list.GetChild(1).GetComponentInChildren<MeshRenderer>().materials[0].mainTexture);
+        Assert.Equal(1, CarSelectMenu.singleton.currentCarID);
+        Assert.True(Play.Shows("Buy"));
+        Assert.False(Play.Shows("StoreSelect"));
+        Play.Click("Buy");
+        Play.Wait(0.1f);
+        Assert.True(Play.Shows("PurchaseFailed"));
+        Assert.False(CarManager.singleton.carList[1].isUnlocked);
+    }
+
+    [Fact]
+    public void APaidPurchaseUnlocksTheCar()
+    {
+        OpenStoreOnSecondCar();
+        UnityPurchasing.Pays = true;
+        Play.Click("Buy");
+        Play.Wait(0.1f);
+        Assert.True(Play.Shows("PurchaseSuccess"));
+        Assert.True(CarManager.singleton.carList[1].isUnlocked);
+        Assert.Equal("2/5", Play.Text("StoreCarsUnlocked"));
+    }
+
+    [Fact]
+    public void TheOldStoreButtonsReachTheStoreAndRestoreFollowsThePlatform()
+    {
+        Play.ToMenu();
+        Play.Click("Store");
+        Assert.Contains("OnInitialized: PASS", Play.Logs);
+        Play.Click("BuyConsumable");
+        Play.Wait(0.1f);
+        Assert.False(CarManager.singleton.carList[4].isUnlocked);
+        UnityPurchasing.Pays = true;
+        Play.Click("BuyConsumable");
+        Play.Wait(0.1f);
+        Assert.True(CarManager.singleton.carList[4].isUnlocked);
+
+        Play.Click("RestorePurchases");
+        Assert.Contains("RestorePurchases FAIL. Not supported on this platform", Play.Logs);
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        Play.Click("RestorePurchases");
+        Play.Wait(0.1f);
+        Assert.Contains(Play.Logs, l => l.StartsWith("RestorePurchases continuing: False"));
+    }
+}
