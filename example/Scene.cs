@@ -95,7 +95,7 @@ public static class Scene
         AltObstacleManager obstacles = Obj("AltObstacleManager", managers.transform).AddComponent<AltObstacleManager>();
         GameObject fuelCan = Pickup("FuelCan", "Fuel", 1, false);
         GameObject doubleFuelCan = Pickup("DoubleFuelCan", "Fuel", 2, false);
-        GameObject crate = Pickup("Crate", "Fuel", 20, true);
+        GameObject crate = Pickup("Crate", "Fuel", 100, true);
         GameObject repair = Pickup("RepairKit", "Repair", 0, false);
         Obstacle rock = ObstaclePrefab("Rock", 2f, 3f);
         Obstacle fence = ObstaclePrefab("Fence", 0.5f, 2f);

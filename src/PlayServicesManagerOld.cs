@@ -93,10 +93,9 @@ public class PlayServicesManagerOld : MonoBehaviour
         if (userSignedIn)
         {
             SavedGameMetadataUpdate.Builder builder = new SavedGameMetadataUpdate.Builder();
-            // Only the minutes part of TotalTimePlayed is used, not the total, so 2h 5m becomes 6
-            // minutes; with UseLongestPlaytime resolving conflicts, this stored time decides which
-            // copy wins.
-            SavedGameMetadataUpdate updatedMetadata = builder.WithUpdatedPlayedTime(System.TimeSpan.FromMinutes(game.TotalTimePlayed.Minutes + 1))
+            // Each save adds a minute to the total play time; with UseLongestPlaytime resolving
+            // conflicts, this stored time decides which copy wins.
+            SavedGameMetadataUpdate updatedMetadata = builder.WithUpdatedPlayedTime(System.TimeSpan.FromMinutes(game.TotalTimePlayed.TotalMinutes + 1))
                 .WithUpdatedDescription("Saved at: " + System.DateTime.Now)
                 .Build();
 
@@ -199,6 +198,7 @@ public class PlayServicesManagerOld : MonoBehaviour
             {
                 if (status == SavedGameRequestStatus.Success)
                 {
+                    if (currentGame == null) WriteSaveGame(game, SaveDataBlockOld.ToBytes(currentData), GameSaved);
                     currentGame = game;
 
                     // Dummy read call so that the game won't fail
@@ -209,8 +209,8 @@ public class PlayServicesManagerOld : MonoBehaviour
             ReadSaveGame("WreckyRoadSaveData", GameRead);
             // Runs right after ReadSaveGame starts, before its GameRead callback fires, so it
             // commits against whatever currentGame held before this call; on the first save of a
-            // session that can still be null.
-            WriteSaveGame(currentGame, SaveDataBlockOld.ToBytes(currentData), GameSaved);
+            // session, while that is still null, the commit waits for the read above.
+            if (currentGame != null) WriteSaveGame(currentGame, SaveDataBlockOld.ToBytes(currentData), GameSaved);
         }
 
         // Backup save game
@@ -234,6 +234,7 @@ public class PlayServicesManagerOld : MonoBehaviour
             carsKilledRemainder = PlayerManager.singleton.carsKilledRemainder,
             carsUnlocked = new List<int>(),
             highScoreGameTime = PlayerManager.singleton.highScoreGameTime,
+            tutorialComplete = TutorialPanel.singleton.tutorialComplete,
             lastGamePlayDate = DailyLoginBonus.singleton.lastGamePlayDate,
             currentLoginBonus = DailyLoginBonus.singleton.currentLoginBonus,
         };

@@ -23,7 +23,7 @@ public class PreGameLogo : MonoBehaviour
     IEnumerator PlayVideo()
     {
         yield return new WaitForSeconds(3f);
-        PlayServicesManagerOld.singleton.LoadGame();
+        if (!PlayServicesManagerOld.singleton.gameLoaded) PlayServicesManagerOld.singleton.LoadGame();
         StartCoroutine(FadeToGame());      
     }
     IEnumerator FadeToGame()

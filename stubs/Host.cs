@@ -50,7 +50,6 @@ namespace UnityEngine
             behaviours.Clear();
             coroutines.Clear();
             destroyQueue.Clear();
-            later.Clear();
             PhysicsWorld.Clear();
             loading = true;
             try { builder(index); }

@@ -16,6 +16,7 @@ public class RecapTests
     public void TheRecapCountsTheScoreOpensCratesFillsTheKillBarAndReturnsToTheMenu()
     {
         Run.Begin();
+        CarManager.singleton.carUnlockCost = 1000;
         Crate();
         Run.Car.invulnerable = 1000;
         Play.Wait(0.6f);
@@ -31,7 +32,7 @@ public class RecapTests
         Assert.Equal(PlayerManager.singleton.highScoreGameTime.ToString("#.##"), Play.Text("HighScore"));
         Play.Wait(30f);
 
-        Assert.Equal(20 + 20 + 25, PlayerManager.singleton.fuelCollected);
+        Assert.Equal(100 + 100 + 25, PlayerManager.singleton.fuelCollected);
         Assert.Equal(1, PlayerManager.singleton.rewardCratesOpened);
         Assert.Equal(1, PlayerManager.singleton.carsKilledRemainder);
         Assert.Empty(PlayerManager.singleton.fuelCratesCollected);

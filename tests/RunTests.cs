@@ -195,7 +195,7 @@ public class PickupTests
         Play.Wait(0.05f);
         Assert.True(Play.Shows("Chest1"));
         Assert.False(Play.Shows("Chest2"));
-        Assert.Equal(20, PlayerManager.singleton.fuelCratesCollected.Single());
+        Assert.Equal(100, PlayerManager.singleton.fuelCratesCollected.Single());
 
         car.hp = 1;
         Run.Place(GroundManager.singleton.repairObj, new Vector3(0, 0.5f, 1));
