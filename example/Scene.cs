@@ -218,12 +218,7 @@ public static class Scene
         CarSelectMenuNew carSelect = Obj("CarSelect", select.transform).AddComponent<CarSelectMenuNew>();
         carSelect.carTypeText = Label("CarName", select.transform);
         carSelect.carsUnlockedText = Label("CarsUnlocked", select.transform);
-        carSelect.carSelectButton = Btn("Select", select.transform, () =>
-        {
-            carSelect.SelectCar();
-            player.DeleteSelectedCar();
-            player.CreateSelectedCar();
-        });
+        carSelect.carSelectButton = Btn("Select", select.transform, SelectAndRebuild(carSelect.SelectCar, player));
         carSelect.carLockedButton = Btn("Locked", select.transform, null);
         carSelect.canvas = canvasComponent;
         GameObject carList = Obj("CarList", select.transform);
@@ -274,12 +269,7 @@ public static class Scene
         CarSelectMenu oldSelect = Centre("StoreCentre", store.transform, 2000).gameObject.AddComponent<CarSelectMenu>();
         oldSelect.carTypeText = Label("StoreCarName", store.transform);
         oldSelect.carsUnlockedText = Label("StoreCarsUnlocked", store.transform);
-        oldSelect.carSelectButton = Btn("StoreSelect", store.transform, () =>
-        {
-            oldSelect.SelectCar();
-            player.DeleteSelectedCar();
-            player.CreateSelectedCar();
-        });
+        oldSelect.carSelectButton = Btn("StoreSelect", store.transform, SelectAndRebuild(oldSelect.SelectCar, player));
         GameObject storeList = Obj("StoreList", store.transform);
         storeList.transform.position = new Vector3(100 - Screen.width / 2f, 2000, 0);
         oldSelect.scrollContentLayout = storeList.AddComponent<HorizontalLayoutGroup>();
@@ -470,6 +460,17 @@ public static class Scene
         if (parent != null) go.transform.SetParent(parent, false);
         go.SetActive(active);
         return go;
+    }
+
+    /// <summary>A Select button: the menu sets the selection, then the player car is made again from it.</summary>
+    static UnityAction SelectAndRebuild(UnityAction selectCar, PlayerManager player)
+    {
+        return () =>
+        {
+            selectCar();
+            player.DeleteSelectedCar();
+            player.CreateSelectedCar();
+        };
     }
 
     static Text Label(string name, Transform parent, string text = "")

@@ -61,13 +61,7 @@ public class RecapTests
     [Fact]
     public void EnoughFuelOpensTheUnlockViewAndNothingToShowGoesStraightToTheMenu()
     {
-        Run.Begin();
-        PlayerManager.singleton.fuelCollected = 100;
-        Run.Kill();
-        PlayerManager.singleton.carsKilledInRun = 0;
-        Play.Wait(0.6f);
-        Play.Click("Reset");
-        while (Play.Shows("Recap")) Play.Click("Skip");
+        Run.EndWithFuel(100);
         Assert.True(Play.Shows("CarUnlockView"));
         Assert.False(Play.Shows("Canvas"));
 
@@ -99,13 +93,7 @@ public class UnlockTests
     /// <summary>Ends a run with the fuel for a spin, so the recap opens the unlock view.</summary>
     static void OpenUnlockView()
     {
-        Run.Begin();
-        PlayerManager.singleton.fuelCollected = 150;
-        Run.Kill();
-        PlayerManager.singleton.carsKilledInRun = 0;
-        Play.Wait(0.6f);
-        Play.Click("Reset");
-        while (Play.Shows("Recap")) Play.Click("Skip");
+        Run.EndWithFuel(150);
         Assert.True(Play.Shows("Unlock"));
     }
 

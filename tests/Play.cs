@@ -82,6 +82,18 @@ static class Run
         return UnityEngine.Object.Instantiate(prefab, Car.transform.position + offset, Quaternion.identity);
     }
 
+    /// <summary>Ends a run holding the fuel given and no kills, then skips through the recap.</summary>
+    public static void EndWithFuel(int fuel)
+    {
+        Begin();
+        PlayerManager.singleton.fuelCollected = fuel;
+        Kill();
+        PlayerManager.singleton.carsKilledInRun = 0;
+        Play.Wait(0.6f);
+        Play.Click("Reset");
+        while (Play.Shows("Recap")) Play.Click("Skip");
+    }
+
     /// <summary>Dies and presses Reset, then Skip until the recap is over.</summary>
     public static void DieAndRecap()
     {
