@@ -444,7 +444,7 @@ namespace UnityEngine
     /// <summary>Copies a hierarchy; references to objects inside it point at their copies.</summary>
     static class Cloner
     {
-        static readonly string[] skipped = { "destroyed", "awoken", "started", "enableSent", "go", "components", "prefab" };
+        static readonly string[] skipped = { "destroyed", "awoken", "started", "enableSent", "go" };
 
         internal static T Clone<T>(T original, Vector3? position, Quaternion? rotation, Transform parent) where T : Object
         {

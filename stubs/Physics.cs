@@ -103,13 +103,14 @@ namespace UnityEngine
 
         internal static void Simulate(float dt)
         {
-            foreach (GameObject go in EngineHost.LiveObjects)
+            IEnumerable<GameObject> live = EngineHost.LiveObjects;
+            foreach (GameObject go in live)
             {
                 Rigidbody rb = go.GetComponent<Rigidbody>();
                 if (rb != null && !rb.isKinematic) rb.transform.position += rb.velocity * dt;
             }
 
-            var cols = EngineHost.LiveObjects.SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled)
+            var cols = live.SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled)
                 .Select(c => (c, rb: c.attachedRigidbody, b: c.bounds)).ToArray();
             var now = new HashSet<(Collider, Collider)>();
             var enter = new List<(Collider, Collider)>();

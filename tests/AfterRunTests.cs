@@ -22,10 +22,7 @@ public class RecapTests
         Play.Wait(0.6f);
         Crate();
         Run.Car.invulnerable = 0;
-        Run.Kill();
-        PlayerManager.singleton.carsKilledInRun = 6;
-        Play.Wait(0.6f);
-        Play.Click("Reset");
+        Run.DieAndReset(6);
         Play.Wait(0.5f);
         Assert.True(Play.Shows("HighScorePanel"));
         Play.Wait(1.2f);
@@ -46,10 +43,7 @@ public class RecapTests
     {
         Run.Begin();
         PlayerManager.singleton.highScoreGameTime = 1000;
-        Run.Kill();
-        PlayerManager.singleton.carsKilledInRun = 3;
-        Play.Wait(0.6f);
-        Play.Click("Reset");
+        Run.DieAndReset(3);
         Play.Wait(0.5f);
         Assert.True(Play.Shows("KillBar"));
         Play.Click("Skip");
@@ -67,10 +61,7 @@ public class RecapTests
 
         Run.Begin();
         PlayerManager.singleton.highScoreGameTime = 1000;
-        Run.Kill();
-        PlayerManager.singleton.carsKilledInRun = 0;
-        Play.Wait(0.6f);
-        Play.Click("Reset");
+        Run.DieAndReset(0);
         Assert.True(Play.Shows("Play"));
         Assert.False(Play.Shows("Recap"));
     }

@@ -82,15 +82,21 @@ static class Run
         return UnityEngine.Object.Instantiate(prefab, Car.transform.position + offset, Quaternion.identity);
     }
 
+    /// <summary>Dies with the kills given for the run, waits for the death screen and presses Reset.</summary>
+    public static void DieAndReset(int kills)
+    {
+        Kill();
+        PlayerManager.singleton.carsKilledInRun = kills;
+        Play.Wait(0.6f);
+        Play.Click("Reset");
+    }
+
     /// <summary>Ends a run holding the fuel given and no kills, then skips through the recap.</summary>
     public static void EndWithFuel(int fuel)
     {
         Begin();
         PlayerManager.singleton.fuelCollected = fuel;
-        Kill();
-        PlayerManager.singleton.carsKilledInRun = 0;
-        Play.Wait(0.6f);
-        Play.Click("Reset");
+        DieAndReset(0);
         while (Play.Shows("Recap")) Play.Click("Skip");
     }
 
