@@ -131,14 +131,13 @@ public class CarManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Retries only once, so a second duplicate still unlocks nothing.
+    /// Retries while the roll is a duplicate and something is left to unlock.
     /// </summary>
     public void UnlockCarWithoutDoubles()
     {
         // try to unlock, if already unlocked then unlock again until new paint is unlocked
-        if (UnlockCar() == true)
+        while (UnlockCar() == true && totalUnlockablesUnlocked < totalUnlockables)
         {
-            UnlockCar();
         }
     }
 }

@@ -40,8 +40,8 @@ public class CarUnlockMenu : MonoBehaviour
 
         if (freeSpin == false)
         {
-            // A paid spin charges before the roll; a free spin charges nothing, always rerolls
-            // once on a duplicate, and never offers a retry.
+            // A paid spin charges before the roll; a free spin charges nothing, rerolls
+            // duplicates until something new unlocks, and never offers a retry.
             PlayerManager.singleton.AddFuel(-CarManager.singleton.carUnlockCost);
             duplicateCarUnlocked = CarManager.singleton.UnlockCar();
         }

@@ -210,7 +210,7 @@ public class EndRoundRecap : MonoBehaviour
 					while (kills >= killsNeeded)
 					{
 						kills -= killsNeeded;
-						yield return StartCoroutine(ShowBox(100));
+						yield return StartCoroutine(OpenBarCrate());
 					}
 
 					killCounter.text = kills.ToString();
@@ -226,23 +226,12 @@ public class EndRoundRecap : MonoBehaviour
 			killCounter.text = kills.ToString();
 			slider.value = kills;
 
-			// Normal fill resets to zero and advances to the next threshold; the skip path above
-			// keeps the remainder and does not advance.
+			// A full bar resets to zero and opens a crate, as the skip path above does for each
+			// full bar.
 			if (kills >= killsNeeded)
 			{
 				kills = 0;
-				PlayerManager.singleton.rewardCratesOpened++;
-
-				if (PlayerManager.singleton.rewardCratesOpened < rewardThresholds.Length)
-				{
-					killsNeeded = rewardThresholds[PlayerManager.singleton.rewardCratesOpened];
-				}
-				else
-				{
-					killsNeeded = rewardThresholds[rewardThresholds.Length - 1];
-				}
-
-				yield return StartCoroutine(ShowBox(25));
+				yield return StartCoroutine(OpenBarCrate());
 			}
 		}
 
@@ -267,6 +256,26 @@ public class EndRoundRecap : MonoBehaviour
 
 		slider.gameObject.SetActive(false);
 		sliderCrate.SetActive(false);
+	}
+
+	/// <summary>
+	/// Opens the 25-fuel crate of a full bar and moves the bar to the next threshold.
+	/// </summary>
+	IEnumerator OpenBarCrate()
+	{
+		PlayerManager.singleton.rewardCratesOpened++;
+
+		if (PlayerManager.singleton.rewardCratesOpened < rewardThresholds.Length)
+		{
+			killsNeeded = rewardThresholds[PlayerManager.singleton.rewardCratesOpened];
+		}
+		else
+		{
+			killsNeeded = rewardThresholds[rewardThresholds.Length - 1];
+		}
+
+		slider.maxValue = killsNeeded;
+		yield return StartCoroutine(ShowBox(25));
 	}
 
 	/// <summary>

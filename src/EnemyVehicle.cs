@@ -98,6 +98,8 @@ public class EnemyVehicle : Vehicle {
 
 	protected override Vector3 GetInternalForce () {
 		Vector3 force = new Vector3 ();
+		avoidEnemyForce = EnemyManager.singleton.AvoidOtherEnemies (this);
+		avoidObjectForce = AvoidObsticles ();
 		if (enemyState == EnemyState.IDLE) {
 			force = GetIdleForce ();
 		} else if (enemyState == EnemyState.MOVE) {

@@ -67,6 +67,7 @@ public class PlayServicesManagerOld : MonoBehaviour
         {
             Debug.Log("(Play Services) Signing out user...");
             PlayGamesPlatform.Instance.SignOut();
+            userSignedIn = false;
         }
     }
 

@@ -13,6 +13,6 @@ public class ShareToSocialMedia : MonoBehaviour
 	/// </summary>
 	public void ShareToTwitter()
 	{
-		Application.OpenURL("https://twitter.com/intent/tweet?text=TEST&amp;lang=en");
+		Application.OpenURL("https://twitter.com/intent/tweet?text=TEST&lang=en");
 	}
 }

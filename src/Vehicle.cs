@@ -244,6 +244,7 @@ public class Vehicle : MonoBehaviour
 
                 if(hp < 1)
                 {
+                    killerObjectName = collision.collider.name;
                     vechicleDieEvent.Invoke(collision.collider);
                 }
             }
@@ -272,6 +273,7 @@ public class Vehicle : MonoBehaviour
 
                     if(hp < 1)
                     {
+                        killerObjectName = trigger.gameObject.name;
                         vechicleDieEvent.Invoke(trigger);
                     }
 
@@ -316,7 +318,7 @@ public class Vehicle : MonoBehaviour
             //add fuel
             CollectFuel(trigger.gameObject.GetComponent<FuelCrate>());
 
-            if(TutorialPanel.singleton)
+            if(TutorialPanel.singleton && trigger.gameObject.GetComponent<FuelCrate>().isCrate)
             {
                 TutorialPanel.singleton.CompleteTask("PickupCrate");
             }

@@ -58,7 +58,7 @@ namespace UnityEngine.Analytics
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             events.Add(new KeyValuePair<string, IDictionary<string, object>>(customEventName, eventData));
-            Debug.Log("Analytics event " + customEventName);
+            Debug.Log("Analytics event " + customEventName + ": " + string.Join(", ", System.Linq.Enumerable.Select(eventData, e => e.Key + " = " + e.Value)));
             return AnalyticsResult.Ok;
         }
     }

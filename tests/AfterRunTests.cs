@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.UI;
 using Xunit;
 
 public class RecapTests
@@ -24,6 +25,7 @@ public class RecapTests
         Run.Car.invulnerable = 0;
         Run.DieAndReset(6);
         Play.Wait(0.5f);
+        Slider bar = Play.Find("Recap").GetComponent<EndRoundRecap>().slider;
         Assert.True(Play.Shows("HighScorePanel"));
         Play.Wait(1.2f);
         Assert.Equal(PlayerManager.singleton.highScoreGameTime.ToString("#.##"), Play.Text("HighScore"));
@@ -32,6 +34,7 @@ public class RecapTests
         Assert.Equal(100 + 100 + 25, PlayerManager.singleton.fuelCollected);
         Assert.Equal(1, PlayerManager.singleton.rewardCratesOpened);
         Assert.Equal(1, PlayerManager.singleton.carsKilledRemainder);
+        Assert.Equal(10, bar.maxValue);
         Assert.Empty(PlayerManager.singleton.fuelCratesCollected);
         Assert.False(Play.Shows("Recap"));
         Assert.True(Play.Shows("Play"));
@@ -39,17 +42,21 @@ public class RecapTests
     }
 
     [Fact]
-    public void SkippingTheKillBarCreditsOnlyTheKillsMade()
+    public void SkippingTheKillBarOpensTheSameCrateAsTheFillAndCreditsOnlyTheKillsMade()
     {
         Run.Begin();
         PlayerManager.singleton.highScoreGameTime = 1000;
-        Run.DieAndReset(3);
+        PlayerManager.singleton.carsKilledRemainder = 4;
+        Run.DieAndReset(2);
         Play.Wait(0.5f);
         Assert.True(Play.Shows("KillBar"));
+        Slider bar = Play.Find("KillBar").GetComponent<Slider>();
         Play.Click("Skip");
-        Play.Wait(1f);
-        Assert.Equal(3, PlayerManager.singleton.carsKilledRemainder);
-        Assert.Equal(0, PlayerManager.singleton.fuelCollected);
+        Play.Wait(6f);
+        Assert.Equal(25, PlayerManager.singleton.fuelCollected);
+        Assert.Equal(1, PlayerManager.singleton.rewardCratesOpened);
+        Assert.Equal(1, PlayerManager.singleton.carsKilledRemainder);
+        Assert.Equal(10, bar.maxValue);
     }
 
     [Fact]
@@ -118,11 +125,15 @@ public class UnlockTests
     public void ADuplicateOffersTryAgainAndTheAdGivesAFreeSpin()
     {
         OpenUnlockView();
-        foreach (CarEntity c in CarManager.singleton.carList)
+        CarManager cars = CarManager.singleton;
+        foreach (CarEntity c in cars.carList)
         {
             c.isUnlocked = true;
             foreach (Skin s in c.skins) s.isUnlocked = true;
         }
+        Skin last = cars.carList[4].skins[2];
+        last.isUnlocked = false;
+        cars.GetNumCarsUnlocked();
         Play.Click("Unlock");
         Play.Wait(5.6f);
         Assert.True(Play.Shows("TryAgain"));
@@ -133,8 +144,11 @@ public class UnlockTests
         Play.Click("Unlock");
         Assert.Equal(50, PlayerManager.singleton.fuelCollected);
         Assert.False(AdManager.singleton.carUnlockMenu.freeSpin);
+        Assert.True(last.isUnlocked);
         Play.Wait(5.6f);
         Assert.True(Play.Shows("UnlockContinue"));
+        cars.UnlockCarWithoutDoubles();
+        Assert.Equal(cars.totalUnlockables, cars.totalUnlockablesUnlocked);
     }
 }
 

@@ -65,6 +65,22 @@ public class SaveTests
     }
 
     [Fact]
+    public void AfterSignOutSavesGoToTheBackupThatTheNextSignInMovesToTheCloud()
+    {
+        Play.ToMenu();
+        string data = Application.persistentDataPath;
+        Play.Click("Settings");
+        Play.Click("SignOut");
+        Play.Click("CloseSettings");
+        Progress();
+        Save();
+        Assert.True(File.Exists(Path.Combine(data, "WreckyRoadSaveDataBackup")));
+        Play.Start(data: data, tutorialDone: false);
+        Play.Wait(6f);
+        AssertProgress();
+    }
+
+    [Fact]
     public void DeleteSaveDataResetsAndReloadsTheScene()
     {
         Play.ToMenu();
@@ -205,7 +221,9 @@ public class TutorialTests
         Pick(GroundManager.singleton.fuelCan);
         Play.Wait(0.6f);
         Assert.True(Play.Shows("TutorialCrate"));
+        Pick(GroundManager.singleton.fuelCan);
         Play.Wait(3f);
+        Assert.True(Play.Shows("TutorialCrate"));
         Assert.Empty(Run.Enemies);
         Pick(AltObstacleManager.singleton.GetCratePrefabBlock().GetComponentInChildren<FuelCrateSpawner>(true).crate.gameObject);
         Play.Wait(0.6f);
@@ -358,7 +376,7 @@ public class ShareTests
         Play.Click("Reset");
         while (Play.Shows("Recap")) Play.Click("Skip");
         Play.Click("Twitter");
-        Assert.StartsWith("https://twitter.com/intent/tweet", Application.openedUrls.Last());
+        Assert.Equal("https://twitter.com/intent/tweet?text=TEST&lang=en", Application.openedUrls.Last());
     }
 }
 

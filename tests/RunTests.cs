@@ -95,6 +95,22 @@ public class EnemyTests
     }
 
     [Fact]
+    public void ACarSteersAwayFromAListedEnemyCloserThanFive()
+    {
+        Run.Begin();
+        Play.Wait(1.6f);
+        Run.Kill();
+        EnemyVehicle listed = (EnemyVehicle)EnemyManager.singleton.enemies.First();
+        EnemyVehicle other = Run.Enemies.First(e => e.alive && e != listed);
+        // Lifted off the road, so no tile's obstacles push either car.
+        other.currentTile = null;
+        listed.transform.position = new Vector3(2, 3, 30);
+        other.transform.position = new Vector3(-2, 3, 30);
+        Play.Wait(0.05f);
+        Assert.True(other.GetComponent<Rigidbody>().velocity.x < -1);
+    }
+
+    [Fact]
     public void CarsPastFifteenArePushedBackEvenlyOnBothSides()
     {
         Run.Begin();
@@ -237,6 +253,25 @@ public class DeathTests
         Assert.False(Play.Shows("Reset"));
         Play.Wait(0.6f);
         Assert.True(Play.Shows("Reset") && Play.Shows("Share") && Play.Shows("Continue"));
+    }
+
+    static string KillerAfter(System.Action hit)
+    {
+        PlayerVehicle car = Run.Begin();
+        car.invulnerable = 0;
+        car.hp = 1;
+        hit();
+        Play.Wait(0.1f);
+        Assert.False(car.alive);
+        return (string)Analytics.events.Last(e => e.Key == "PlayerDeath").Value["Killer object name"];
+    }
+
+    [Fact]
+    public void ASideHitOrAWallThatKillsNamesTheKiller()
+    {
+        string killer = KillerAfter(() => Run.Place(Run.Rock.gameObject, new Vector3(1.8f, 0, 0)));
+        Assert.Equal(Run.Rock.name + "(Clone)", killer);
+        Assert.Equal("WallRight", KillerAfter(() => Run.Car.transform.position = new Vector3(19.5f, 0, 0)));
     }
 }
 

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -92,25 +91,5 @@ public class CarManagerTests
         Assert.True(cars.UnlockCar());
         Assert.Same(before, cars.currentCarSelection);
         Assert.Same(before.skins[0], before.currentSkin);
-    }
-
-    [Fact]
-    public void UnlockWithoutDoublesRetriesOnceOnADuplicate()
-    {
-        CarManager cars = Cars();
-        CarEntity car = cars.carList[0];
-        cars.carList = new List<CarEntity> { car };
-        int unlocked = 0;
-        for (int i = 0; i < 400; i++)
-        {
-            car.skins[1].isUnlocked = false;
-            car.skins[2].isUnlocked = false;
-            car.skins.RemoveAt(2);
-            cars.UnlockCarWithoutDoubles();
-            if (car.skins[1].isUnlocked) unlocked++;
-            car.skins.Add(new Skin());
-        }
-        // One roll finds the new skin half the time; a retry after a duplicate makes it three in four.
-        Assert.InRange(unlocked, 260, 340);
     }
 }
