@@ -86,8 +86,12 @@ public static class Scene
             };
             for (int s = 0; s < SkinsPerCar; s++)
             {
-                car.skins.Add(new Skin { id = car.id + "_skin" + s, skinTex = new Texture2D(4, 4) { name = car.id + "_skin" + s }, isUnlocked = i == 0 && s == 0 });
+                car.skins.Add(new Skin { id = car.id + "_skin" + s, skinTex = new Texture2D(4, 4) { name = car.id + "_skin" + s }, isUnlocked = s == 0 });
             }
+            car.currentSkin = car.skins[0];
+            CarSelectButton card = car.carSelectionPrefab.GetComponent<CarSelectButton>();
+            card.carID = car;
+            card.skinID = car.skins[0];
             carManager.carList.Add(car);
         }
 
@@ -158,7 +162,7 @@ public static class Scene
         enemies.pointXoffsets = 10;
         enemies.maxEnemies = 4;
         enemies.enemies = new List<Vehicle>();
-        enemies.enemyPrefabs = new EnemyVehicle[] { EnemyPrefab<EnemyVehicle>("Enemy"), EnemyPrefab<BasherEnemy>("Basher"), EnemyPrefab<RammerEnemy>("Rammer") };
+        enemies.enemyPrefabs = new EnemyVehicle[] { EnemyPrefab<BasherEnemy>("Basher"), EnemyPrefab<RammerEnemy>("Rammer") };
 
         GameObject magnetIcon = Obj("MagnetIcon");
         magnetIcon.AddComponent<MeshRenderer>().sharedMaterial = Mat("Magnet");
@@ -304,13 +308,16 @@ public static class Scene
         bonus.elementsToDisableOnDisplay = new List<GameObject> { overlay };
         Btn("DailyBonus", select.transform, () =>
         {
-            bonusPanel.SetActive(true);
+            bonus.bonusDialog.gameObject.SetActive(false);
+            bonus.doubleBonusDialog.gameObject.SetActive(false);
             bonus.CheckBonusStatus();
+            bonusPanel.SetActive(bonus.bonusDialog.gameObject.activeSelf);
         });
 
         // Fuel sprites fly from a picked-up can to the fuel text.
         FuelSpriteParticle sprites = Obj("FuelSpriteParticle", canvas.transform).AddComponent<FuelSpriteParticle>();
         sprites.gameObject.AddComponent<AudioSource>().clip = Clip("FuelTick", 0.1f);
+        sprites.gameObject.AddComponent<AddToMixerGroup>();
         sprites.target = player.fuelDisplay.transform;
         sprites.particles = new List<FuelSprite>();
         for (int i = 0; i < 30; i++)
@@ -393,7 +400,11 @@ public static class Scene
         recap.chestCheer = recapObject.AddComponent<AudioSource>();
         recap.scoreSounds = recapObject.AddComponent<AudioSource>();
         recap.scoreCheer = recapObject.AddComponent<AudioSource>();
-        foreach (AudioSource a in recapObject.GetComponents<AudioSource>()) a.clip = Clip("Chest", 1f);
+        foreach (AudioSource a in recapObject.GetComponents<AudioSource>())
+        {
+            a.clip = Clip("Chest", 1f);
+            a.outputAudioMixerGroup = mixer.sfxGroup;
+        }
         recap.rewardThresholds = new[] { 5, 10, 20 };
         recap.carSelectCamera = carSelectCamera;
         Btn("Skip", recapObject.transform, recap.SkipPressed);
@@ -402,6 +413,7 @@ public static class Scene
 
         BoostBreakSFX boostSfx = Obj("BoostBreakSFX").AddComponent<BoostBreakSFX>();
         boostSfx.sfxSource = boostSfx.gameObject.AddComponent<AudioSource>();
+        boostSfx.gameObject.AddComponent<AddToMixerGroup>();
         boostSfx.boostSFX = Clip("Boost");
         boostSfx.breakSFX = Clip("Break");
         boostSfx.boostButton = player.boostButton;
@@ -612,7 +624,8 @@ public static class Scene
         GameObject go = parent == null ? EngineHost.Prefab(name) : Obj(name, parent);
         go.tag = tag;
         go.transform.position = new Vector3(0, 0.5f, 0);
-        Box(go, Vector3.one, Vector3.zero, true);
+        // The box clears the ground, so only what drives into it touches it.
+        Box(go, new Vector3(1, 0.8f, 1), Vector3.zero, true);
         go.AddComponent<MeshRenderer>().sharedMaterial = Mat(name);
         if (tag == "Fuel")
         {
@@ -645,10 +658,9 @@ public static class Scene
     static GameObject Doodad(string name)
     {
         GameObject go = EngineHost.Prefab(name);
-        MeshRenderer r = go.AddComponent<MeshRenderer>();
-        r.sharedMaterial = Mat(name);
-        go.AddComponent<DoodadBobber>();
-        go.AddComponent<ObjectTextureUpdate>().rend = new[] { r };
+        MeshRenderer r = Mesh(name + "Mesh", go.transform);
+        r.gameObject.AddComponent<DoodadBobber>();
+        r.gameObject.AddComponent<ObjectTextureUpdate>().rend = new[] { r };
         return go;
     }
 
@@ -690,6 +702,7 @@ public static class Scene
         AnimParticleEmmiter emitter = barrel.AddComponent<AnimParticleEmmiter>();
         emitter.audioSource = barrel.AddComponent<AudioSource>();
         emitter.audioSource.clip = Clip("Splash");
+        barrel.AddComponent<AddToMixerGroup>();
         Fx("Splash", barrel.transform);
         tip.ren = Mesh("BarrelMesh", barrel.transform);
         return block;

@@ -129,14 +129,17 @@ namespace UnityEngine
 
         public static IEnumerable<GameObject> LiveObjects { get { return objects.Where(o => o.Live).ToArray(); } }
 
-        /// <summary>Taps the active control: pointer down, its onClick when interactable, pointer up on the next frame.</summary>
+        /// <summary>
+        /// Taps the active control: pointer down, its onClick when interactable (an exception is logged),
+        /// pointer up after the next frame's Update, so one Update sees the press.
+        /// </summary>
         public static bool Click(string name)
         {
             Selectable s = Find(name)?.GetComponent<Selectable>();
             if (s == null) return false;
             s.OnPointerDown(new PointerEventData());
-            s.OnPointerClick(new PointerEventData());
-            Later(0f, () => s.OnPointerUp(new PointerEventData()));
+            Guard(() => s.OnPointerClick(new PointerEventData()));
+            Later(FrameTime * 1.5f, () => s.OnPointerUp(new PointerEventData()));
             return true;
         }
 

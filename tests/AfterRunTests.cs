@@ -26,6 +26,7 @@ public class RecapTests
         Run.DieAndReset(6);
         Play.Wait(0.5f);
         Slider bar = Play.Find("Recap").GetComponent<EndRoundRecap>().slider;
+        Assert.All(Play.Sounds, a => Assert.NotNull(a.outputAudioMixerGroup));
         Assert.True(Play.Shows("HighScorePanel"));
         Play.Wait(1.2f);
         Assert.Equal(PlayerManager.singleton.highScoreGameTime.ToString("#.##"), Play.Text("HighScore"));
@@ -166,7 +167,8 @@ public class CarSelectTests
         Transform list = Play.Find("CarList").transform;
         Assert.Equal(5, list.childCount);
         CarColumn third = list.GetChild(1).GetComponent<CarColumn>();
-        CarSelectButton card = third.content.GetChild(0).GetComponent<CarSelectButton>();
+        Assert.Equal(2, third.content.childCount);
+        CarSelectButton card = third.content.GetChild(1).GetComponent<CarSelectButton>();
         Assert.Same(cars.carList[2], card.carID);
         Assert.Same(cars.carList[2].skins[1], card.skinID);
         CarSelectButton locked = list.GetChild(2).GetComponent<CarColumn>().content.GetChild(0).GetComponent<CarSelectButton>();
@@ -190,6 +192,33 @@ public class CarSelectTests
         Assert.All(PlayerManager.singleton.playerCar.GetComponentsInChildren<MeshRenderer>(), r => Assert.Same(cars.carList[2].skins[1].skinTex, r.materials[0].mainTexture));
         Play.StartRun();
         Assert.Equal(0, list.childCount);
+    }
+
+    [Fact]
+    public void ACarUnlockedFromASaveIsSelectedFromTheStoreAndTheMenuWithNoException()
+    {
+        Play.Start();
+        CarManager cars = CarManager.singleton;
+        cars.UnlockCar(1);
+        Play.Wait(5.5f);
+        Play.Logs.Clear();
+        Play.Click("Store");
+        Play.Find("StoreList").transform.position += new Vector3(-250, 0, 0);
+        Play.Wait(0.1f);
+        Play.Click("StoreSelect");
+        Assert.Same(cars.carList[1], cars.currentCarSelection);
+        Play.Click("CloseStore");
+
+        Transform list = Play.Find("CarList").transform;
+        Assert.Same(cars.carList[1], list.GetChild(1).GetComponent<CarColumn>().content.GetChild(0).GetComponent<CarSelectButton>().carID);
+        list.position += new Vector3(-250, 0, 0);
+        Play.Wait(0.1f);
+        list.position += new Vector3(250, 0, 0);
+        Play.Wait(0.1f);
+        Play.Click("Select");
+        Play.Wait(0.1f);
+        Assert.Same(cars.carList[0], cars.currentCarSelection);
+        Assert.DoesNotContain(Play.Logs, l => l.Contains("Exception"));
     }
 }
 

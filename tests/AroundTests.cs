@@ -172,6 +172,8 @@ public class DailyBonusTests
         Assert.Equal(40, PlayerManager.singleton.fuelCollected);
         Assert.False(Play.Shows("DailyBonusPanel"));
         Assert.True(Play.Shows("Play"));
+        Play.Click("DailyBonus");
+        Assert.False(Play.Shows("BonusContinue"));
 
         Check(1.1, 3);
         Play.Click("BonusAd");
@@ -431,11 +433,13 @@ public class EffectsTests
         GameObject block = Run.Place(AltObstacleManager.singleton.GetPrefabBlock(), new Vector3(0, 0, -15));
         Play.Wait(0.05f);
         Assert.Null(block.transform.Find("Spawner"));
-        Transform doodad = block.transform.Find("Cactus(Clone)");
+        Transform doodad = block.transform.Find("Cactus(Clone)").Find("CactusMesh");
         Assert.Same(AltObstacleManager.singleton.GetCurrentTexture(), doodad.GetComponent<MeshRenderer>().material.mainTexture);
         float y = doodad.localPosition.y;
         Play.Wait(0.3f);
         Assert.NotEqual(y, doodad.localPosition.y);
+        Assert.Equal(new Vector3(-3, 0, 12), doodad.parent.localPosition);
+        Assert.All(Play.Sounds, a => Assert.NotNull(a.outputAudioMixerGroup));
 
         ParticleSystem splash = block.transform.Find("Barrel").GetComponentInChildren<ParticleSystem>();
         Assert.True(splash.emission.enabled);

@@ -47,12 +47,9 @@ static class Play
     public static void Hold(string name) { EngineHost.Hold(name, true); }
     public static void Release(string name) { EngineHost.Hold(name, false); }
 
-    public static void StartRun()
-    {
-        Hold("Play");
-        EngineHost.Step();
-        Release("Play");
-    }
+    public static void StartRun() { Click("Play"); }
+
+    public static IEnumerable<AudioSource> Sounds { get { return System.Linq.Enumerable.SelectMany(EngineHost.LiveObjects, o => o.GetComponents<AudioSource>()); } }
 
     public static GameObject Find(string name) { return EngineHost.Find(name); }
     public static bool Shows(string name) { return EngineHost.Find(name) != null; }

@@ -86,6 +86,7 @@ public class EnemyTests
         Assert.Equal(2, Run.Enemies.Length);
         Play.Wait(6f);
         Assert.Contains(Run.Enemies, e => e.enemyState == EnemyState.MOVE || e.enemyState == EnemyState.ATTACK);
+        Assert.All(Run.Enemies, e => Assert.True(e is BasherEnemy || e is RammerEnemy));
         Assert.True(EnemyManager.singleton.enemies.Count <= EnemyManager.singleton.maxEnemies);
 
         car.invulnerable = 0;
@@ -200,6 +201,12 @@ public class PickupTests
         Assert.True(StaticParticleSystem.singleton.oil.particleCount > oil);
         Play.Wait(2f);
         Assert.Equal(pool, FuelSpriteParticle.singleton.particles.Count);
+
+        Tile tile = GroundManager.singleton.groundTiles.OrderBy(t => t.transform.position.z).First();
+        GameObject atTheEnd = Object.Instantiate(GroundManager.singleton.fuelCan, tile.transform.position + new Vector3(8, 0.5f, 19.8f), Quaternion.identity);
+        atTheEnd.transform.SetParent(tile.transform);
+        Play.Wait(0.1f);
+        Assert.NotNull(atTheEnd.GetComponent<FuelCan>());
     }
 
     [Fact]
