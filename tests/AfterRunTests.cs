@@ -211,6 +211,7 @@ public class CarSelectTests
 
         Transform list = Play.Find("CarList").transform;
         Assert.Same(cars.carList[1], list.GetChild(1).GetComponent<CarColumn>().content.GetChild(0).GetComponent<CarSelectButton>().carID);
+        // Out and back, so the menu's own first card enters the centre again after the store's cards.
         list.position += new Vector3(-250, 0, 0);
         Play.Wait(0.1f);
         list.position += new Vector3(250, 0, 0);

@@ -7,10 +7,11 @@ using Xunit;
 
 public class SaveTests
 {
-    static void Save()
+    /// <summary>Opens Settings, presses the control given and closes Settings again.</summary>
+    static void InSettings(string control)
     {
         Play.Click("Settings");
-        Play.Click("SaveGame");
+        Play.Click(control);
         Play.Click("CloseSettings");
         Play.Wait(0.1f);
     }
@@ -37,7 +38,7 @@ public class SaveTests
         Play.ToMenu();
         string data = Application.persistentDataPath;
         Progress();
-        Save();
+        InSettings("SaveGame");
         Play.Start(data: data, tutorialDone: false);
         Play.Wait(6f);
         AssertProgress();
@@ -49,7 +50,7 @@ public class SaveTests
         Play.ToMenu(offline: true);
         string data = Application.persistentDataPath;
         Progress();
-        Save();
+        InSettings("SaveGame");
         Assert.True(File.Exists(Path.Combine(data, "WreckyRoadSaveDataBackup")));
         Play.Start(offline: true, data: data, tutorialDone: false);
         Play.Wait(1f);
@@ -69,11 +70,9 @@ public class SaveTests
     {
         Play.ToMenu();
         string data = Application.persistentDataPath;
-        Play.Click("Settings");
-        Play.Click("SignOut");
-        Play.Click("CloseSettings");
+        InSettings("SignOut");
         Progress();
-        Save();
+        InSettings("SaveGame");
         Assert.True(File.Exists(Path.Combine(data, "WreckyRoadSaveDataBackup")));
         Play.Start(data: data, tutorialDone: false);
         Play.Wait(6f);
@@ -85,7 +84,7 @@ public class SaveTests
     {
         Play.ToMenu();
         Progress();
-        Save();
+        InSettings("SaveGame");
         PlayerManager before = PlayerManager.singleton;
         Play.Click("Settings");
         Play.Click("DeleteSave");
