@@ -74,8 +74,13 @@ public class BasherEnemy : EnemyVehicle
     {
         inputTimer += Time.fixedDeltaTime;
 
-        // Drives sideways toward the player and goes idle once it passes the player's X.
-        if (transform.position.x < player.position.x)
+        // Drives sideways toward the player from the side it lined up on (desirePoint) and goes
+        // idle once it passes the player's X.
+        if (player == null)
+        {
+            SetStateIdle();
+        }
+        else if (desirePoint.x < player.position.x)
         {
             velVec = transform.right * moveSpeed;
             velVec.y = rb.velocity.y;
@@ -100,7 +105,11 @@ public class BasherEnemy : EnemyVehicle
 	{
         inputTimer += Time.fixedDeltaTime;
 
-        if (transform.position.x < player.position.x)
+        if (player == null)
+        {
+            SetStateIdle();
+        }
+        else if (desirePoint.x < player.position.x)
         {
             velVec = transform.right * moveSpeed;
             velVec.y = rb.velocity.y;

@@ -267,15 +267,15 @@ public class EnemyVehicle : Vehicle {
 			return avoidVec;
 		}
 
-		// Only the first obstacle ahead whose x range does not overlap the car's own sets the
-		// sideways push, which points away from it.
+		// Only the first obstacle ahead whose x range overlaps the car's own sets the sideways
+		// push, which points away from it.
 		Obstacle[] array = currentTile.GetObstacleArray ();
 
 		foreach (Obstacle obst in array) {
 			// Do the behind test
 			if (obst.transform.position.z > transform.position.z) {
-				if ((bc.bounds.max.x >= obst.bc.bounds.min.x)
-				    && (bc.bounds.min.x <= obst.bc.bounds.max.x)) {
+				if (!((bc.bounds.max.x >= obst.bc.bounds.min.x)
+				    && (bc.bounds.min.x <= obst.bc.bounds.max.x))) {
 					continue;
 				}
 

@@ -154,6 +154,7 @@ public class PlayerManager : MonoBehaviour
         rightButton.gameObject.SetActive(true);
 
         fuelCollectedThisRound = 0;
+        carsKilledInRun = 0;
         killsDisplay.text = string.Empty;
         // Clearing the stopwatch makes the next death offer continue straight away, with no 30
         // second wait.

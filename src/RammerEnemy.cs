@@ -36,9 +36,9 @@ public class RammerEnemy : EnemyVehicle {
 	}
 
 	protected override void AttackUpdate () {
-		// The charge goes on until the car passes the player's z, then it falls back to idle in a
-		// random lane.
-		if (transform.position.z < player.position.z) {
+		// The charge goes on until the car passes the player's z (or the player is gone), then it
+		// falls back to idle in a random lane.
+		if (player != null && transform.position.z < player.position.z) {
 			velVec = transform.forward * moveSpeed;
 			velVec.y = rb.velocity.y;
 		} else {
@@ -47,7 +47,7 @@ public class RammerEnemy : EnemyVehicle {
 	}
 
 	protected override Vector3 GetAttackForce () {
-		if (transform.position.z < player.position.z) {
+		if (player != null && transform.position.z < player.position.z) {
 			velVec = transform.forward * moveSpeed;
 			velVec.y = rb.velocity.y;
 		} else {

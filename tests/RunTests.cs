@@ -47,6 +47,9 @@ public class DrivingTests
     {
         PlayerVehicle car = Run.Begin();
         PlayerManager.singleton.useClassicMovement = classic;
+        // Steering alone, as in the tutorial: no enemy rams the car.
+        EnemyManager.singleton.IsInTutorial(true);
+        EnemyManager.singleton.CleanUpAllEnemies();
         Play.Wait(2f);
         Play.Hold("Right");
         Play.Wait(0.5f);
@@ -112,12 +115,36 @@ public class EnemyTests
     }
 
     [Fact]
-    public void CarsPastFifteenArePushedBackEvenlyOnBothSides()
+    public void ABasherThatRamsPastThePlayerGoesIdle()
+    {
+        PlayerVehicle car = Run.Begin();
+        BasherEnemy basher = Run.Enemies.OfType<BasherEnemy>().First();
+        basher.SetStateMove(car.transform);
+        basher.transform.position = car.transform.position + new Vector3(3.5f, 0, 0);
+        Play.Wait(0.05f);
+        Assert.Equal(EnemyState.ATTACK, basher.enemyState);
+        // The player has dodged along z, so the ram crosses behind the car.
+        basher.transform.position += new Vector3(0, 0, -5);
+        for (int i = 0; i < 60 && basher.enemyState == EnemyState.ATTACK; i++) Play.Wait(1 / 60f);
+        Assert.Equal(EnemyState.IDLE, basher.enemyState);
+        Assert.True(basher.transform.position.x < car.transform.position.x);
+    }
+
+    [Fact]
+    public void CarsSteerAwayFromAnObstacleInTheirLaneAndPastFifteenArePushedBackEvenly()
     {
         Run.Begin();
         Play.Wait(0.5f);
         EnemyVehicle enemy = Run.Enemies.First();
         MethodInfo avoid = typeof(EnemyVehicle).GetMethod("AvoidObsticles", BindingFlags.Instance | BindingFlags.NonPublic);
+        Tile tile = GroundManager.singleton.groundTiles[0];
+        tile.ClearObstacles();
+        tile.CreateObstacle(Run.Rock);
+        Play.Wait(0.02f);
+        Transform rock = tile.GetObstacleArray()[0].transform;
+        enemy.currentTile = tile;
+        enemy.transform.position = rock.position + new Vector3(0.5f, 0, -5);
+        Assert.Equal(1f, ((Vector3)avoid.Invoke(enemy, null)).x, 3);
         enemy.currentTile = GroundManager.singleton.groundTiles[0];
         enemy.transform.position = new Vector3(16, 0, 1000);
         Assert.Equal(-1f, ((Vector3)avoid.Invoke(enemy, null)).x, 3);
@@ -351,5 +378,22 @@ public class RestartTests
         Assert.Equal(0, PlayerManager.singleton.fuelCollectedThisRound);
         Assert.True(Play.Shows("Left"));
         Assert.False(Play.Shows("Play"));
+    }
+
+    [Fact]
+    public void KillsMadeWhileTheTutorialIsSkippedDoNotCountInTheRun()
+    {
+        Play.Start(tutorialDone: false);
+        Play.Wait(1f);
+        for (int i = 0; i < 5; i++)
+        {
+            EngineHost.PressKey(KeyCode.F11);
+            EngineHost.Step();
+            Play.Wait(0.6f);
+        }
+        Play.Wait(5f);
+        Assert.True(PlayerManager.singleton.carsKilledInRun > 0);
+        Play.StartRun();
+        Assert.Equal(0, PlayerManager.singleton.carsKilledInRun);
     }
 }
