@@ -115,10 +115,12 @@ public class AltObstacleManager : MonoBehaviour
             {
                 cityCollection.ShowTiles(true);
                 currentCollection.ShowTiles(false);
+                currentCollection = cityCollection;
             }
             else
             {
                 cityCollection.ShowTiles(false);
+                currentCollection = defaultCollection;
                 currentCollection.ShowTiles(true);
             }
 

@@ -16,9 +16,7 @@ public class FuelCrateSpawner : MonoBehaviour
             go = Instantiate(crate.gameObject, transform.position, transform.rotation) as GameObject;
         }
         go.transform.parent = transform;
-        // The child's offset is the spawner's own localPosition. A spawner at local (2,0,0) puts
-        // the crate 2 units along its own x axis.
-        localpos = transform.localPosition;
+        // The child's offset from the spawner is localpos, as set in the inspector.
         go.transform.localPosition = localpos;
     }
 }

@@ -95,11 +95,6 @@ public class TutorialPanel : MonoBehaviour
                     StartCoroutine(IENextItem());
                 }
             }
-            else
-            {
-                // An item with no tasks ends the whole tutorial when any task is reported.
-                tutorialComplete = true;
-            }
         }
     }
 

@@ -185,6 +185,7 @@ public class CarSelectTests
         Assert.Equal("Car 3", Play.Text("CarName"));
         Assert.True(Play.Shows("City"));
         Assert.False(Play.Shows("Canyon"));
+        Assert.Contains(AltObstacleManager.singleton.GetCurrentTexture().name, new[] { "Street", "Night" });
         Play.Click("Select");
         Play.Wait(0.1f);
 

@@ -242,7 +242,9 @@ public class TutorialTests
         Play.Click("Unlock");
         Play.Wait(0.6f);
         Assert.True(Play.Shows("TutorialDone"));
+        Pick(GroundManager.singleton.fuelCan);
         Play.Wait(3f);
+        Assert.True(Play.Shows("TutorialDone"));
         EngineHost.PressKey(KeyCode.Space);
         EngineHost.Step();
         Assert.True(TutorialPanel.singleton.tutorialComplete);
@@ -450,7 +452,7 @@ public class EffectsTests
 
         FuelCrateSpawner spawner = Run.Place(AltObstacleManager.singleton.GetCratePrefabBlock(), new Vector3(30, 0, 0)).GetComponentInChildren<FuelCrateSpawner>();
         Play.Wait(0.05f);
-        Assert.Equal(spawner.transform.localPosition, spawner.go.transform.localPosition);
+        Assert.Equal(spawner.transform.position, spawner.go.transform.position);
         Assert.Same(spawner.transform, spawner.go.transform.parent);
     }
 
