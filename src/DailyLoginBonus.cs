@@ -42,6 +42,7 @@ public class DailyLoginBonus : MonoBehaviour
         else
         {
             PlayerManager.singleton.AddFuel((int)((baseBonusValue * (long)currentLoginBonus)*2), false);
+            doubleBonusEnabled = false;
         }
         
         gameObject.SetActive(false);

@@ -346,6 +346,7 @@ public class PlayServicesManagerOld : MonoBehaviour
             {
                 if (status == SavedGameRequestStatus.Success)
                 {
+                    if (currentGame == null) WriteSaveGame(game, SaveDataBlockOld.ToBytes(currentData), GameSaved);
                     currentGame = game;
 
                     // Dummy read call so that the game won't fail
@@ -355,8 +356,9 @@ public class PlayServicesManagerOld : MonoBehaviour
 
             ReadSaveGame("WreckyRoadSaveData", GameRead);
             // Like SaveGame, this commit uses currentGame as it stood before the read above
-            // finishes, then LoadGame reads the slot back into the session.
-            WriteSaveGame(currentGame, SaveDataBlockOld.ToBytes(currentData), GameSaved);
+            // finishes (while that is still null, the commit waits for the read), then LoadGame
+            // reads the slot back into the session.
+            if (currentGame != null) WriteSaveGame(currentGame, SaveDataBlockOld.ToBytes(currentData), GameSaved);
 
             // Applies the reset values to managers that are about to be replaced when scene 0
             // loads below.

@@ -163,7 +163,7 @@ public class PlayerVehicle : Vehicle {
 			inputTimer += Time.fixedDeltaTime;
 		} else {
 			moveVec.x = 0;
-			inputTimer += 0.1f;
+			inputTimer = 0.1f;
 		}
 
 
@@ -269,7 +269,7 @@ public class PlayerVehicle : Vehicle {
     private void BoostEffect () {
         bool boostPressed = PlayerManager.singleton.boostButton.GetPressed ();
         // Flames start or stop only when the button's state changes, not on every frame.
-        if (boostPressed != boostPressedLastFrame) {
+        if (boostPressed != boostPressedLastFrame && boostFlames) {
             if (boostPressed) {
                 boostFlames.StartFlames ();
             } else {
