@@ -114,10 +114,13 @@ public class EnemyTests
         Assert.True(other.GetComponent<Rigidbody>().velocity.x < -1);
     }
 
-    [Fact]
-    public void ABasherThatRamsPastThePlayerGoesIdle()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ABasherThatRamsPastThePlayerGoesIdle(bool classic)
     {
         PlayerVehicle car = Run.Begin();
+        PlayerManager.singleton.useClassicMovement = classic;
         BasherEnemy basher = Run.Enemies.OfType<BasherEnemy>().First();
         basher.SetStateMove(car.transform);
         basher.transform.position = car.transform.position + new Vector3(3.5f, 0, 0);
