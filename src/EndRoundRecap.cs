@@ -123,9 +123,9 @@ public class EndRoundRecap : MonoBehaviour
 		yield return new WaitForSeconds(0.25f);
 
 		// Each collected crate entry is shown as its own box, in pickup order.
-		foreach(int kills in cratesCollected)
+		foreach(int crateFuel in cratesCollected)
 		{
-			yield return StartCoroutine(ShowBox(kills));
+			yield return StartCoroutine(ShowBox(crateFuel));
 		}
 
 		// Crates are cleared only after all boxes have been shown and their fuel added.

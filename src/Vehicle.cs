@@ -264,10 +264,10 @@ public class Vehicle : MonoBehaviour
             {
                 Vector3 closest = trigger.ClosestPointOnBounds(transform.position);
                 Vector3 dir = closest - transform.position;
-                float dot = Vector3.Angle(dir, transform.forward);
-                Debug.Log("Angle is " + dot.ToString());
+                float angle = Vector3.Angle(dir, transform.forward);
+                Debug.Log("Angle is " + angle.ToString());
 
-                if(dot > 30)
+                if(angle > 30)
                 {
                     TakeDamage();
 
