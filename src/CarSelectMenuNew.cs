@@ -92,7 +92,6 @@ public class CarSelectMenuNew : MonoBehaviour
 	/// </summary>
 	private void GenUnlockedCars()
 	{
-		int i = 0;
 		foreach (CarEntity c in CarManager.singleton.carList)
 		{
 			if (c.isUnlocked)
@@ -121,7 +120,6 @@ public class CarSelectMenuNew : MonoBehaviour
 					}
 				}
 			}
-			++i;
 		}
 	}
 
@@ -131,7 +129,6 @@ public class CarSelectMenuNew : MonoBehaviour
 	/// </summary>
 	private void GenLockedCars()
 	{
-		int i = 0;
 		foreach (CarEntity c in CarManager.singleton.carList)
 		{
 			if (!c.isUnlocked)
@@ -152,7 +149,6 @@ public class CarSelectMenuNew : MonoBehaviour
 				}
 				csb.carID = c;
 			}
-			++i;
 		}
 	}
 }

@@ -37,11 +37,11 @@ public class DailyLoginBonus : MonoBehaviour
         {
             // The product is computed in long and then cast to int, so any value beyond int range
             // is truncated.
-            PlayerManager.singleton.AddFuel((int)(baseBonusValue * (long)currentLoginBonus), false);
+            PlayerManager.singleton.AddFuel((int)(baseBonusValue * currentLoginBonus), false);
         }
         else
         {
-            PlayerManager.singleton.AddFuel((int)((baseBonusValue * (long)currentLoginBonus)*2), false);
+            PlayerManager.singleton.AddFuel((int)((baseBonusValue * currentLoginBonus)*2), false);
             doubleBonusEnabled = false;
         }
         

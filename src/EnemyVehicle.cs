@@ -269,9 +269,7 @@ public class EnemyVehicle : Vehicle {
 
 		// Only the first obstacle ahead whose x range overlaps the car's own sets the sideways
 		// push, which points away from it.
-		Obstacle[] array = currentTile.GetObstacleArray ();
-
-		foreach (Obstacle obst in array) {
+		foreach (Obstacle obst in currentTile.GetObstacleArray ()) {
 			// Do the behind test
 			if (obst.transform.position.z > transform.position.z) {
 				if (!((bc.bounds.max.x >= obst.bc.bounds.min.x)

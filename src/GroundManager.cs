@@ -83,7 +83,7 @@ public class GroundManager : MonoBehaviour {
 			}
 
 			if (tileToWarp != null) {
-				tileToWarp.rb.position = furthestTile.rb.position + transform.forward * (tileSizeZ);
+				tileToWarp.rb.position = furthestTile.rb.position + transform.forward * tileSizeZ;
 					
 				tileToWarp.ClearObstacles();
 

@@ -259,12 +259,12 @@ public class PlayerManager : MonoBehaviour
 
 
 
-        string str = "PlayerDeath";
-        Dictionary<string, object> dictionary = new Dictionary<string, object>();
-        dictionary.Add("Run length", gameTimer);
-        dictionary.Add("Cars killed in run", carsKilledInRun);
-        dictionary.Add("Killer object name", playerCar.killerObjectName);
-        Analytics.CustomEvent(str, dictionary);
+        Analytics.CustomEvent("PlayerDeath", new Dictionary<string, object>
+        {
+            { "Run length", gameTimer },
+            { "Cars killed in run", carsKilledInRun },
+            { "Killer object name", playerCar.killerObjectName }
+        });
     }
 
     public void ShowMenuButton()

@@ -8,7 +8,7 @@ public class RammerEnemy : EnemyVehicle {
 	protected override void MoveUpdate () {
 		Debug.LogError ("Move rammer update called");
 		if (player != null) {
-			desirePoint = player.position + transform.forward * -(3.5f);
+			desirePoint = player.position + transform.forward * -3.5f;
 			desirePoint.y = 0;
 
 			desirePointForce = desirePoint - transform.position;
@@ -58,7 +58,7 @@ public class RammerEnemy : EnemyVehicle {
 
 	protected override Vector3 GetMoveForce () {
 		if (player != null) {
-			desirePoint = player.position + transform.forward * -(3.5f);
+			desirePoint = player.position + transform.forward * -3.5f;
 			desirePoint.y = 0;
 
 			desirePointForce = desirePoint - transform.position;
